@@ -1,3 +1,4 @@
+using AvalonPage;
 using System;
 using System.IO;
 using System.IO.Packaging;
@@ -5,15 +6,38 @@ using System.Printing;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
+using System.Windows;
 using System.Windows.Annotations;
 using System.Windows.Annotations.Storage;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
+using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using System.Xml;
+
+/// <summary>
+/// Opaque native window handle; only pointers to it are passed around.
+/// </summary>
+public struct HWND__
+{
+    public int unused;
+}
+
+/// <summary>
+/// The viewer's window record: window handle at offset 0, page count at 4, current document path
+/// from 8 and annotation file path from 528, 1048 bytes in all.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+internal unsafe struct CPMXpsWnd
+{
+    public int hWnd;
+    public int nPageCount;
+    public fixed sbyte szFilePathName[520];
+    public fixed sbyte szAnnotPathName[520];
+}
 
 internal partial class Module1
 {
@@ -215,6 +239,26 @@ internal partial class Module1
     
     internal unsafe static void WndFind(CPMXpsWnd* self) => Find();
     
+    /// <summary>
+    /// Creates the child window "AvPage" at x, y in the parent window, hosts in it a new page whose
+    /// toolbar commands go to the parent, and returns the child window's handle. The window sizes
+    /// itself to the page, so a later ResizeView resizes the window too.
+    /// </summary>
+    internal unsafe static HWND__* GetHwnd(HWND__* hParentWnd, int x, int y, int nWidth, int nHeight)
+    {
+      HwndSourceParameters parameters = new HwndSourceParameters("AvPage", nWidth, nHeight);
+      parameters.PositionX = x;
+      parameters.PositionY = y;
+      parameters.ParentWindow = (IntPtr) (void*) hParentWnd;
+      parameters.WindowStyle = 1342177280;  // WS_CHILD | WS_VISIBLE
+      AvPageHost.source = new HwndSource(parameters);
+      AvPageHost.hostedPage = new AvPage((CCmdAction) new AvCmdAction(hParentWnd));
+      ResizeView(nWidth, nHeight);
+      AvPageHost.source.SizeToContent = SizeToContent.WidthAndHeight;
+      AvPageHost.source.RootVisual = (Visual) AvPageHost.hostedPage;
+      return (HWND__*) AvPageHost.source.Handle.ToPointer();
+    }
+    
     internal static void ResizeView(int nWidth, int nHeight)
     {
       AvPageHost.hostedPage.Width = nWidth;
@@ -293,7 +337,9 @@ internal partial class Module1
         string path = new string(szFilePathName);
         AvPageHost.hostedPage.XpsDoc = new XpsDocument(path, FileAccess.Read);
         XpsDocument xpsDoc = AvPageHost.hostedPage.XpsDoc;
-        AvPageHost.hostedPage.XpsDocumentViewer.Document = (IDocumentPaginatorSource) xpsDoc.GetFixedDocumentSequence();
+        FixedDocumentSequence fixedDocumentSequence = xpsDoc.GetFixedDocumentSequence();
+        AvPageHost.hostedPage.XpsDocumentViewer.Document = (IDocumentPaginatorSource) fixedDocumentSequence;
+        *nCount = fixedDocumentSequence.DocumentPaginator.PageCount;
         AvPageHost.hostedPage.XpsDocumentViewer.Zoom = 100.0;
         AvPageHost.hostedPage.XpsDocumentViewer.Focus();
       }
