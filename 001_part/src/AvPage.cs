@@ -14,7 +14,7 @@ namespace AvalonPage
     public class AvPage : Page
     {
         /// <summary>The viewer that shows the open document.</summary>
-        public DocumentViewer XpsDocumentViewer { get; set; }
+        public DocumentViewer XpsDocumentViewer { get; }
 
         /// <summary>The document shown in the viewer, or null when none is open.</summary>
         public XpsDocument XpsDoc { get; set; }
