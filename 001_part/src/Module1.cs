@@ -157,28 +157,32 @@ internal partial class Module1
     internal unsafe static int WndGetPageCount(CPMXpsWnd* self) => *(int*) ((IntPtr) self + 4);
     
     /// <summary>
-    /// An empty path returns 0 before anything is copied, so the stored path at offset 8 and the
-    /// open document stay as they were.
+    /// An empty path, or a file that cannot be loaded, returns 0 before anything is copied, so the
+    /// stored path at offset 8 keeps naming the document that is shown.
     /// </summary>
     internal unsafe static int WndViewFile(CPMXpsWnd* self, sbyte* szFilePathName)
     {
       if (lstrlenA(szFilePathName) == 0)
         return 0;
+      if (ViewFile(szFilePathName, (int*) ((IntPtr) self + 4)) == 0)
+        return 0;
       lstrcpyA((sbyte*) ((IntPtr) self + 8), szFilePathName);
-      return ViewFile(szFilePathName, (int*) ((IntPtr) self + 4));
+      return 1;
     }
     
     /// <summary>
     /// The file is reloaded only when a non-empty name differs from the stored path, and the
-    /// comparison is case-sensitive. An empty name prints whatever document is already shown.
+    /// comparison is case-sensitive. An empty name prints whatever document is already shown. A file
+    /// that cannot be loaded returns 0 without printing and leaves the stored path as it was.
     /// </summary>
     internal unsafe static int WndPrint(CPMXpsWnd* self, sbyte* szFilePathName)
     {
       CPMXpsWnd* pathName = (CPMXpsWnd*) ((IntPtr) self + 8);
       if (lstrcmpA(szFilePathName, (sbyte*) pathName) != 0 && lstrlenA(szFilePathName) != 0)
       {
+        if (ViewFile(szFilePathName, (int*) ((IntPtr) self + 4)) == 0)
+          return 0;
         lstrcpyA((sbyte*) pathName, szFilePathName);
-        ViewFile(szFilePathName, (int*) ((IntPtr) self + 4));
       }
       // Printing always goes through the viewer, so the document must be loaded before this point.
       return PrintFile();
@@ -328,17 +332,20 @@ internal partial class Module1
     
     /// <summary>
     /// The viewer's zoom goes back to 100 on each load, so a zoom set for an earlier file does not
-    /// carry over.
+    /// carry over. The earlier document is closed once the new one is shown.
     /// </summary>
     internal unsafe static int ViewFile(sbyte* szFilePathName, int* nCount)
     {
       try
       {
         string path = new string(szFilePathName);
+        XpsDocument oldDoc = AvPageHost.hostedPage.XpsDoc;
         AvPageHost.hostedPage.XpsDoc = new XpsDocument(path, FileAccess.Read);
         XpsDocument xpsDoc = AvPageHost.hostedPage.XpsDoc;
         FixedDocumentSequence fixedDocumentSequence = xpsDoc.GetFixedDocumentSequence();
         AvPageHost.hostedPage.XpsDocumentViewer.Document = (IDocumentPaginatorSource) fixedDocumentSequence;
+        if (oldDoc != null)
+          oldDoc.Close();
         *nCount = fixedDocumentSequence.DocumentPaginator.PageCount;
         AvPageHost.hostedPage.XpsDocumentViewer.Zoom = 100.0;
         AvPageHost.hostedPage.XpsDocumentViewer.Focus();
@@ -484,8 +491,14 @@ internal partial class Module1
       // Create overwrites an existing file of the same name, so converting again replaces earlier
       // images.
       FileStream fileStream = new FileStream(str, FileMode.Create, FileAccess.Write);
-      bitmapEncoder.Save((Stream) fileStream);
-      fileStream.Close();
+      try
+      {
+        bitmapEncoder.Save((Stream) fileStream);
+      }
+      finally
+      {
+        fileStream.Close();
+      }
       return 1;
     }
     
@@ -547,13 +560,15 @@ internal partial class Module1
     }
     
     /// <summary>
-    /// Any enabled service is disabled before a new store is bound, because a service can be
-    /// enabled against only one store. The file is opened or created for read and write.
+    /// An earlier store and stream are flushed and closed, and any enabled service is disabled,
+    /// before a new store is bound, because a service can be enabled against only one store. The
+    /// file is opened or created for read and write.
     /// </summary>
     internal unsafe static void StartAnnot(sbyte* szAnnotPath)
     {
       bool flag = true;
       string szFile = new string(szAnnotPath);
+      StopAnnot();
       if (AvPageHost.hostedPage.AnnotService == null)
         AvPageHost.hostedPage.AnnotService = new AnnotationService((DocumentViewerBase) AvPageHost.hostedPage.XpsDocumentViewer);
       if (AvPageHost.hostedPage.AnnotService.IsEnabled == flag)

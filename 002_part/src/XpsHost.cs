@@ -95,9 +95,9 @@ internal static unsafe class XpsFunctions
 	{
 		Xps_Line(x1, y1, x2, y2);
 	}
-	internal static void XSave(sbyte* szFileName)
+	internal static int XSave(sbyte* szFileName)
 	{
-		VisualToXps(szFileName);
+		return VisualToXps(szFileName);
 	}
 	internal static void XClear()
 	{
@@ -120,10 +120,10 @@ internal static unsafe class XpsFunctions
 		XpsHost.dc = null;
 	}
 	/// <summary>
-	/// Writes every collected visual as one page each, replacing any existing file; failures are
-	/// swallowed, so the caller gets no error signal.
+	/// Writes every collected visual as one page each, replacing any existing file; returns 1 when
+	/// the file is written and 0 when opening or writing it fails.
 	/// </summary>
-	internal static void VisualToXps(sbyte* szFileName)
+	internal static int VisualToXps(sbyte* szFileName)
 	{
 		string ss;
 		ss = new string(szFileName);
@@ -136,12 +136,16 @@ internal static unsafe class XpsFunctions
 				xpsdc.Write(vt);
 			xpsdc.EndBatchWrite();
 		}
-		catch (Exception) { }
+		catch (Exception)
+		{
+			return 0;
+		}
 		finally
 		{
 			if (package != null)
 				package.Close();
 		}
+		return 1;
 	}
 
 	/// <summary>
@@ -234,13 +238,15 @@ internal static unsafe class XpsFunctions
 			string tt = new string(szText);
 			if (tt.Length == 0)
 				return;
-			// A positive height is scaled; zero stays zero, and a negative one becomes 1 rather
-			// than being read as an absolute size.
+			// Zero takes the system's default size and a negative height is read as an absolute
+			// size; either is then scaled like a positive height.
 			double fsize = (lplf->lfHeight);
+			if (fsize == 0)
+				fsize = SystemFonts.MessageFontSize;
 			if (fsize > 0)
 				fsize = (double)(float)fsize * fScale;
 			if (fsize < 0)
-				fsize = 1;
+				fsize = (double)(float)(-fsize) * fScale;
 			sbyte* p;
 			p = lplf->lfFaceName;
 			string fname = new string(p);
@@ -270,7 +276,11 @@ internal static unsafe class XpsFunctions
 		try
 		{
 			Uri uri;
-			uri = new Uri(new string(szImageFile));
+			string szFile = new string(szImageFile);
+			uri = new Uri(szFile, UriKind.RelativeOrAbsolute);
+			// A relative file name is taken from the current directory.
+			if (!uri.IsAbsoluteUri)
+				uri = new Uri(Path.GetFullPath(szFile));
 			if (XpsHost.dc != null)
 			{
 			Rect rt;
