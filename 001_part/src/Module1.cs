@@ -180,9 +180,8 @@ internal partial class Module1
       CPMXpsWnd* pathName = (CPMXpsWnd*) ((IntPtr) self + 8);
       if (lstrcmpA(szFilePathName, (sbyte*) pathName) != 0 && lstrlenA(szFilePathName) != 0)
       {
-        if (ViewFile(szFilePathName, (int*) ((IntPtr) self + 4)) == 0)
+        if (WndViewFile(self, szFilePathName) == 0)
           return 0;
-        lstrcpyA((sbyte*) pathName, szFilePathName);
       }
       // Printing always goes through the viewer, so the document must be loaded before this point.
       return PrintFile();
@@ -560,19 +559,16 @@ internal partial class Module1
     }
     
     /// <summary>
-    /// An earlier store and stream are flushed and closed, and any enabled service is disabled,
-    /// before a new store is bound, because a service can be enabled against only one store. The
-    /// file is opened or created for read and write.
+    /// StopAnnot first flushes and closes an earlier store and stream and disables the service,
+    /// because a service can be enabled against only one store. The file is opened or created for
+    /// read and write.
     /// </summary>
     internal unsafe static void StartAnnot(sbyte* szAnnotPath)
     {
-      bool flag = true;
       string szFile = new string(szAnnotPath);
       StopAnnot();
       if (AvPageHost.hostedPage.AnnotService == null)
         AvPageHost.hostedPage.AnnotService = new AnnotationService((DocumentViewerBase) AvPageHost.hostedPage.XpsDocumentViewer);
-      if (AvPageHost.hostedPage.AnnotService.IsEnabled == flag)
-        AvPageHost.hostedPage.AnnotService.Disable();
       try
       {
         AvPageHost.hostedPage.AnnotStream = new FileStream(szFile, FileMode.OpenOrCreate, FileAccess.ReadWrite);

@@ -239,14 +239,16 @@ internal static unsafe class XpsFunctions
 			if (tt.Length == 0)
 				return;
 			// Zero takes the system's default size and a negative height is read as an absolute
-			// size; either is then scaled like a positive height.
+			// size; the size is then scaled, and a negative result becomes 1.
 			double fsize = (lplf->lfHeight);
 			if (fsize == 0)
 				fsize = SystemFonts.MessageFontSize;
+			if (fsize < 0)
+				fsize = -fsize;
 			if (fsize > 0)
 				fsize = (double)(float)fsize * fScale;
 			if (fsize < 0)
-				fsize = (double)(float)(-fsize) * fScale;
+				fsize = 1;
 			sbyte* p;
 			p = lplf->lfFaceName;
 			string fname = new string(p);
