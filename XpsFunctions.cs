@@ -32,13 +32,6 @@ internal unsafe struct tagLOGFONTA
 	public fixed sbyte lfFaceName[32];
 }
 
-/// <summary>
-/// The XPS creator record that every XpsFunctions call takes; it holds no data.
-/// </summary>
-internal struct CXpsCreator
-{
-}
-
 internal static unsafe class XpsFunctions
 {
 	internal static CXpsCreator* XpsCreator(CXpsCreator* t, CXpsCreator* ignored)
