@@ -81,20 +81,18 @@ internal partial class Module1
     }
     
     /// <summary>
-    /// The window record keeps the window handle at offset 0, the page count at offset 4, the
-    /// current document path from offset 8 and the annotation file path from offset 528; this
-    /// overload leaves both integers at zero without creating a window.
+    /// Sets the record's window handle and page count to zero without creating a window.
     /// </summary>
     internal unsafe static CPMXpsWnd* WndConstruct(CPMXpsWnd* self)
     {
-      *(int*) self = 0;
-      *(int*) ((IntPtr) self + 4) = 0;
+      self->hWnd = 0;
+      self->nPageCount = 0;
       return self;
     }
     
     /// <summary>
-    /// Creates the hosted window at once and stores its handle at offset 0; the page count at
-    /// offset 4 starts at zero.
+    /// Creates the hosted window at once and stores its handle in the record; the page count starts
+    /// at zero.
     /// </summary>
     internal unsafe static CPMXpsWnd* WndConstruct(
       CPMXpsWnd* self,
@@ -104,12 +102,12 @@ internal partial class Module1
       int nHeight,
       HWND__* hParentWnd)
     {
-      *(int*) self = (int) GetHwnd(hParentWnd, x, y, nWidth, nHeight);
-      *(int*) ((IntPtr) self + 4) = 0;
+      self->hWnd = (int) GetHwnd(hParentWnd, x, y, nWidth, nHeight);
+      self->nPageCount = 0;
       return self;
     }
     
-    internal unsafe static void WndDestruct(CPMXpsWnd* self) => DestroyWindow((HWND__*) *(int*) self);
+    internal unsafe static void WndDestruct(CPMXpsWnd* self) => DestroyWindow((HWND__*) self->hWnd);
     
     /// <summary>
     /// Creates the window only when no handle is stored yet, so a second call keeps the existing
@@ -123,29 +121,29 @@ internal partial class Module1
       int nHeight,
       HWND__* hParentWnd)
     {
-      if (*(int*) self == 0)
+      if (self->hWnd == 0)
       {
-        HWND__* num = GetHwnd(hParentWnd, x, y, nWidth, nHeight);
-        *(int*) self = (int) num;
-        if (num == null)
+        HWND__* hWnd = GetHwnd(hParentWnd, x, y, nWidth, nHeight);
+        self->hWnd = (int) hWnd;
+        if (hWnd == null)
           return 0;
       }
       return 1;
     }
     
-    internal unsafe static int WndGetPageCount(CPMXpsWnd* self) => *(int*) ((IntPtr) self + 4);
+    internal unsafe static int WndGetPageCount(CPMXpsWnd* self) => self->nPageCount;
     
     /// <summary>
     /// An empty path, or a file that cannot be loaded, returns 0 before anything is copied, so the
-    /// stored path at offset 8 keeps naming the document that is shown.
+    /// stored path keeps naming the document that is shown.
     /// </summary>
     internal unsafe static int WndViewFile(CPMXpsWnd* self, sbyte* szFilePathName)
     {
       if (lstrlenA(szFilePathName) == 0)
         return 0;
-      if (ViewFile(szFilePathName, (int*) ((IntPtr) self + 4)) == 0)
+      if (ViewFile(szFilePathName, &self->nPageCount) == 0)
         return 0;
-      lstrcpyA((sbyte*) ((IntPtr) self + 8), szFilePathName);
+      lstrcpyA(self->szFilePathName, szFilePathName);
       return 1;
     }
     
@@ -156,8 +154,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int WndPrint(CPMXpsWnd* self, sbyte* szFilePathName)
     {
-      CPMXpsWnd* pathName = (CPMXpsWnd*) ((IntPtr) self + 8);
-      if (lstrcmpA(szFilePathName, (sbyte*) pathName) != 0 && lstrlenA(szFilePathName) != 0)
+      if (lstrcmpA(szFilePathName, self->szFilePathName) != 0 && lstrlenA(szFilePathName) != 0)
       {
         if (WndViewFile(self, szFilePathName) == 0)
           return 0;
@@ -169,14 +166,13 @@ internal partial class Module1
     internal unsafe static void WndClose(CPMXpsWnd* self) => CloseDoc();
     
     /// <summary>
-    /// The annotation path is kept at offset 528 and is passed on from there rather than from the
+    /// The annotation path is kept in the record and is passed on from there rather than from the
     /// caller's buffer.
     /// </summary>
     internal unsafe static void WndStartAnnot(CPMXpsWnd* self, sbyte* szAnnotPathName)
     {
-      CPMXpsWnd* pathName = (CPMXpsWnd*) ((IntPtr) self + 528);
-      lstrcpyA((sbyte*) pathName, szAnnotPathName);
-      StartAnnot((sbyte*) pathName);
+      lstrcpyA(self->szAnnotPathName, szAnnotPathName);
+      StartAnnot(self->szAnnotPathName);
     }
     
     internal unsafe static void WndPauseAnnot(CPMXpsWnd* self) => PauseAnnot();
