@@ -9,7 +9,6 @@ using System.Security;
 using System.Windows;
 using System.Windows.Annotations;
 using System.Windows.Annotations.Storage;
-using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -227,13 +226,13 @@ internal partial class Module1
       HwndSourceParameters parameters = new HwndSourceParameters("AvPage", nWidth, nHeight);
       parameters.PositionX = x;
       parameters.PositionY = y;
-      parameters.ParentWindow = (IntPtr) (void*) hParentWnd;
+      parameters.ParentWindow = (IntPtr) hParentWnd;
       parameters.WindowStyle = 1342177280;  // WS_CHILD | WS_VISIBLE
       AvPageHost.source = new HwndSource(parameters);
-      AvPageHost.hostedPage = new AvPage((CCmdAction) new AvCmdAction(hParentWnd));
+      AvPageHost.hostedPage = new AvPage(new AvCmdAction(hParentWnd));
       ResizeView(nWidth, nHeight);
       AvPageHost.source.SizeToContent = SizeToContent.WidthAndHeight;
-      AvPageHost.source.RootVisual = (Visual) AvPageHost.hostedPage;
+      AvPageHost.source.RootVisual = AvPageHost.hostedPage;
       return (HWND__*) AvPageHost.source.Handle.ToPointer();
     }
     
@@ -247,7 +246,7 @@ internal partial class Module1
     
     internal static void ZoomOutView() => AvPageHost.hostedPage.XpsDocumentViewer.DecreaseZoom();
     
-    internal static void SetZoomView(int nFactor) => AvPageHost.hostedPage.XpsDocumentViewer.Zoom = (double) nFactor;
+    internal static void SetZoomView(int nFactor) => AvPageHost.hostedPage.XpsDocumentViewer.Zoom = nFactor;
     
     /// <summary>
     /// Printer names are matched against each queue's full name, ignoring case; null means no local
@@ -261,13 +260,13 @@ internal partial class Module1
         if (string.Compare(szPrinters, printQueue.FullName, true) == 0)
           return printQueue;
       }
-      return (PrintQueue) null;
+      return null;
     }
     
     internal unsafe static int Print(sbyte* szFileName, sbyte* szPrinterName)
     {
       string str = new string(szFileName);
-      XpsDocument xpsDocument = (XpsDocument) null;
+      XpsDocument xpsDocument = null;
       try
       {
         // The package is opened read-only and without compression for printing; it is closed on
@@ -317,7 +316,7 @@ internal partial class Module1
         AvPageHost.hostedPage.XpsDoc = new XpsDocument(path, FileAccess.Read);
         XpsDocument xpsDoc = AvPageHost.hostedPage.XpsDoc;
         FixedDocumentSequence fixedDocumentSequence = xpsDoc.GetFixedDocumentSequence();
-        AvPageHost.hostedPage.XpsDocumentViewer.Document = (IDocumentPaginatorSource) fixedDocumentSequence;
+        AvPageHost.hostedPage.XpsDocumentViewer.Document = fixedDocumentSequence;
         if (oldDoc != null)
           oldDoc.Close();
         *nCount = fixedDocumentSequence.DocumentPaginator.PageCount;
@@ -339,11 +338,11 @@ internal partial class Module1
     internal static void CloseDoc()
     {
       StopAnnot();
-      AvPageHost.hostedPage.XpsDocumentViewer.Document = (IDocumentPaginatorSource) null;
+      AvPageHost.hostedPage.XpsDocumentViewer.Document = null;
       XpsDocument xpsDoc = AvPageHost.hostedPage.XpsDoc;
       if (xpsDoc != null)
         xpsDoc.Close();
-      AvPageHost.hostedPage.XpsDoc = (XpsDocument) null;
+      AvPageHost.hostedPage.XpsDoc = null;
     }
     
     /// <summary>
@@ -359,7 +358,7 @@ internal partial class Module1
       int* pnCount)
     {
       string str = new string(szSrcPathName);
-      XpsDocument xpsDocument = (XpsDocument) null;
+      XpsDocument xpsDocument = null;
       try
       {
         xpsDocument = new XpsDocument(str, FileAccess.Read);
@@ -420,38 +419,38 @@ internal partial class Module1
           TiffBitmapEncoder tiffBitmapEncoder = new TiffBitmapEncoder();
           tiffBitmapEncoder.Compression = TiffCompressOption.None;
           ext = ".tif";
-          bitmapEncoder = (BitmapEncoder) tiffBitmapEncoder;
+          bitmapEncoder = tiffBitmapEncoder;
           break;
         case 5:
           TiffBitmapEncoder tiffBitmapEncoder1 = new TiffBitmapEncoder();
           tiffBitmapEncoder1.Compression = TiffCompressOption.Ccitt3;
           ext = ".tif";
-          bitmapEncoder = (BitmapEncoder) tiffBitmapEncoder1;
+          bitmapEncoder = tiffBitmapEncoder1;
           break;
         case 6:
           TiffBitmapEncoder tiffBitmapEncoder2 = new TiffBitmapEncoder();
           tiffBitmapEncoder2.Compression = TiffCompressOption.Ccitt4;
           ext = ".tif";
-          bitmapEncoder = (BitmapEncoder) tiffBitmapEncoder2;
+          bitmapEncoder = tiffBitmapEncoder2;
           break;
         case 8:
-          bitmapEncoder = (BitmapEncoder) new JpegBitmapEncoder();
+          bitmapEncoder = new JpegBitmapEncoder();
           ext = ".jpg";
           break;
         case 12:
-          bitmapEncoder = (BitmapEncoder) new PngBitmapEncoder();
+          bitmapEncoder = new PngBitmapEncoder();
           ext = ".png";
           break;
         case 14:
-          bitmapEncoder = (BitmapEncoder) new GifBitmapEncoder();
+          bitmapEncoder = new GifBitmapEncoder();
           ext = ".gif";
           break;
         default:
-          bitmapEncoder = (BitmapEncoder) new BmpBitmapEncoder();
+          bitmapEncoder = new BmpBitmapEncoder();
           ext = ".bmp";
           break;
       }
-      bitmapEncoder.Frames.Add(BitmapFrame.Create((BitmapSource) renderTargetBitmap1));
+      bitmapEncoder.Frames.Add(BitmapFrame.Create(renderTargetBitmap1));
       // The destination path is joined as given, with no separator added. With a name and more
       // than one page, page 3 becomes path + name + "_3" + ext. With a single page the page number
       // is left out. With no name, page 3 becomes path + "_Page3" + ext.
@@ -467,7 +466,7 @@ internal partial class Module1
       FileStream fileStream = new FileStream(str, FileMode.Create, FileAccess.Write);
       try
       {
-        bitmapEncoder.Save((Stream) fileStream);
+        bitmapEncoder.Save(fileStream);
       }
       finally
       {
@@ -490,7 +489,7 @@ internal partial class Module1
         switch (nType)
         {
           case 1:
-            AnnotationHelper.CreateHighlightForSelection(annotService, "RenvoRia", (Brush) Brushes.Yellow);
+            AnnotationHelper.CreateHighlightForSelection(annotService, "RenvoRia", Brushes.Yellow);
             break;
           case 2:
             AnnotationHelper.CreateInkStickyNoteForSelection(annotService, "RenvoRia");
@@ -543,12 +542,12 @@ internal partial class Module1
       string szFile = new string(szAnnotPath);
       StopAnnot();
       if (AvPageHost.hostedPage.AnnotService == null)
-        AvPageHost.hostedPage.AnnotService = new AnnotationService((DocumentViewerBase) AvPageHost.hostedPage.XpsDocumentViewer);
+        AvPageHost.hostedPage.AnnotService = new AnnotationService(AvPageHost.hostedPage.XpsDocumentViewer);
       try
       {
         AvPageHost.hostedPage.AnnotStream = new FileStream(szFile, FileMode.OpenOrCreate, FileAccess.ReadWrite);
-        AvPageHost.hostedPage.AnnotStore = new XmlStreamStore((Stream) AvPageHost.hostedPage.AnnotStream);
-        AvPageHost.hostedPage.AnnotService.Enable((AnnotationStore) AvPageHost.hostedPage.AnnotStore);
+        AvPageHost.hostedPage.AnnotStore = new XmlStreamStore(AvPageHost.hostedPage.AnnotStream);
+        AvPageHost.hostedPage.AnnotService.Enable(AvPageHost.hostedPage.AnnotStore);
       }
       catch (Exception ex)
       {
@@ -574,8 +573,8 @@ internal partial class Module1
         annotStream.Close();
         if (length == 0L)
           File.Delete(annotStream.Name);
-        AvPageHost.hostedPage.AnnotStore = (XmlStreamStore) null;
-        AvPageHost.hostedPage.AnnotStream = (FileStream) null;
+        AvPageHost.hostedPage.AnnotStore = null;
+        AvPageHost.hostedPage.AnnotStream = null;
       }
       if (annotService == null || !annotService.IsEnabled)
         return;
@@ -610,7 +609,7 @@ internal partial class Module1
       bool flag = true;
       string szFile = new string(szAnnotPath);
       if (AvPageHost.hostedPage.AnnotService == null)
-        AvPageHost.hostedPage.AnnotService = new AnnotationService((DocumentViewerBase) AvPageHost.hostedPage.XpsDocumentViewer);
+        AvPageHost.hostedPage.AnnotService = new AnnotationService(AvPageHost.hostedPage.XpsDocumentViewer);
       if (AvPageHost.hostedPage.AnnotService.IsEnabled == flag)
         return;
       try
@@ -618,8 +617,8 @@ internal partial class Module1
         if (AvPageHost.hostedPage.AnnotStream == null)
           AvPageHost.hostedPage.AnnotStream = new FileStream(szFile, FileMode.OpenOrCreate, FileAccess.ReadWrite);
         if (AvPageHost.hostedPage.AnnotStore == null)
-          AvPageHost.hostedPage.AnnotStore = new XmlStreamStore((Stream) AvPageHost.hostedPage.AnnotStream);
-        AvPageHost.hostedPage.AnnotService.Enable((AnnotationStore) AvPageHost.hostedPage.AnnotStore);
+          AvPageHost.hostedPage.AnnotStore = new XmlStreamStore(AvPageHost.hostedPage.AnnotStream);
+        AvPageHost.hostedPage.AnnotService.Enable(AvPageHost.hostedPage.AnnotStore);
       }
       catch (Exception ex)
       {
@@ -644,7 +643,7 @@ internal partial class Module1
     /// </summary>
     internal static int IsExistAnnot(int nType)
     {
-      string str = (string) null;
+      string str = null;
       XmlStreamStore annotStore = AvPageHost.hostedPage.AnnotStore;
       switch (nType)
       {
@@ -677,13 +676,13 @@ internal partial class Module1
     internal unsafe static int IsExistAnnot(sbyte* szAnnoPath)
     {
       string szFile = new string(szAnnoPath);
-      FileStream fileStream = (FileStream) null;
-      XmlStreamStore xmlStreamStore = (XmlStreamStore) null;
+      FileStream fileStream = null;
+      XmlStreamStore xmlStreamStore = null;
       int num = 0;
       try
       {
         fileStream = new FileStream(szFile, FileMode.Open, FileAccess.Read);
-        xmlStreamStore = new XmlStreamStore((Stream) fileStream);
+        xmlStreamStore = new XmlStreamStore(fileStream);
         if (xmlStreamStore != null)
           num = xmlStreamStore.GetAnnotations().Count > 0 ? 1 : 0;
       }
