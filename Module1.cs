@@ -254,10 +254,10 @@ internal partial class Module1
     /// </summary>
     internal unsafe static PrintQueue GetPrintQueue(sbyte* szPrinterName)
     {
-      string szPrinters = new string(szPrinterName);
+      string printerName = new string(szPrinterName);
       foreach (PrintQueue printQueue in new LocalPrintServer().GetPrintQueues())
       {
-        if (string.Compare(szPrinters, printQueue.FullName, true) == 0)
+        if (string.Compare(printerName, printQueue.FullName, true) == 0)
           return printQueue;
       }
       return null;
@@ -314,8 +314,7 @@ internal partial class Module1
         string path = new string(szFilePathName);
         XpsDocument oldDoc = AvPageHost.hostedPage.XpsDoc;
         AvPageHost.hostedPage.XpsDoc = new XpsDocument(path, FileAccess.Read);
-        XpsDocument xpsDoc = AvPageHost.hostedPage.XpsDoc;
-        FixedDocumentSequence fixedDocumentSequence = xpsDoc.GetFixedDocumentSequence();
+        FixedDocumentSequence fixedDocumentSequence = AvPageHost.hostedPage.XpsDoc.GetFixedDocumentSequence();
         AvPageHost.hostedPage.XpsDocumentViewer.Document = fixedDocumentSequence;
         if (oldDoc != null)
           oldDoc.Close();
@@ -372,8 +371,8 @@ internal partial class Module1
           ConvertPage(fixedDocumentSequence, szDestPath, szDestName, nType, nIndex, pageCount);
         else
         {
-          for (int nIndex1 = 0; nIndex1 < pageCount; ++nIndex1)
-            ConvertPage(fixedDocumentSequence, szDestPath, szDestName, nType, nIndex1, pageCount);
+          for (int nPageIndex = 0; nPageIndex < pageCount; ++nPageIndex)
+            ConvertPage(fixedDocumentSequence, szDestPath, szDestName, nType, nPageIndex, pageCount);
         }
       }
       catch (Exception ex)
@@ -406,9 +405,8 @@ internal partial class Module1
         return 0;
       string str = new string(szDestPath);
       DocumentPage page = docSeq.DocumentPaginator.GetPage(nIndex);
-      new BitmapImage();
-      RenderTargetBitmap renderTargetBitmap1 = new RenderTargetBitmap((int) page.Size.Width, (int) page.Size.Height, 96.0, 96.0, PixelFormats.Default);
-      renderTargetBitmap1.Render(page.Visual);
+      RenderTargetBitmap renderTargetBitmap = new RenderTargetBitmap((int) page.Size.Width, (int) page.Size.Height, 96.0, 96.0, PixelFormats.Default);
+      renderTargetBitmap.Render(page.Visual);
       BitmapEncoder bitmapEncoder;
       string ext;
       // Types 3, 5 and 6 are TIFF without compression, with CCITT Group 3 and with CCITT Group 4;
@@ -450,7 +448,7 @@ internal partial class Module1
           ext = ".bmp";
           break;
       }
-      bitmapEncoder.Frames.Add(BitmapFrame.Create(renderTargetBitmap1));
+      bitmapEncoder.Frames.Add(BitmapFrame.Create(renderTargetBitmap));
       // The destination path is joined as given, with no separator added. With a name and more
       // than one page, page 3 becomes path + name + "_3" + ext. With a single page the page number
       // is left out. With no name, page 3 becomes path + "_Page3" + ext.
@@ -606,11 +604,10 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void RestartAnnot(sbyte* szAnnotPath)
     {
-      bool flag = true;
       string szFile = new string(szAnnotPath);
       if (AvPageHost.hostedPage.AnnotService == null)
         AvPageHost.hostedPage.AnnotService = new AnnotationService(AvPageHost.hostedPage.XpsDocumentViewer);
-      if (AvPageHost.hostedPage.AnnotService.IsEnabled == flag)
+      if (AvPageHost.hostedPage.AnnotService.IsEnabled)
         return;
       try
       {
