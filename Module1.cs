@@ -22,52 +22,52 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "lstrcmpA", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public unsafe static extern int lstrcmpA(sbyte* p0, sbyte* p1);
+    public unsafe static extern int lstrcmpA(sbyte* lpString1, sbyte* lpString2);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "lstrlenA", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public unsafe static extern int lstrlenA(sbyte* p0);
+    public unsafe static extern int lstrlenA(sbyte* lpString);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "DestroyWindow", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public unsafe static extern int DestroyWindow(HWND__* p0);
+    public unsafe static extern int DestroyWindow(HWND__* hWnd);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "lstrcatA", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public unsafe static extern sbyte* lstrcatA(sbyte* p0, sbyte* p1);
+    public unsafe static extern sbyte* lstrcatA(sbyte* lpString1, sbyte* lpString2);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "lstrcpynA", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public unsafe static extern sbyte* lstrcpynA(sbyte* p0, sbyte* p1, int p2);
+    public unsafe static extern sbyte* lstrcpynA(sbyte* lpString1, sbyte* lpString2, int iMaxLength);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint = "_mbsrchr", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
-    public unsafe static extern byte* _mbsrchr(byte* p0, uint p1);
+    public unsafe static extern byte* _mbsrchr(byte* str, uint c);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "lstrcpyA", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public unsafe static extern sbyte* lstrcpyA(sbyte* p0, sbyte* p1);
+    public unsafe static extern sbyte* lstrcpyA(sbyte* lpString1, sbyte* lpString2);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("kernel32.dll", EntryPoint = "GetTempPathA", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public unsafe static extern uint GetTempPathA(uint p0, sbyte* p1);
+    public unsafe static extern uint GetTempPathA(uint nBufferLength, sbyte* lpBuffer);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "SendMessageA", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public unsafe static extern int SendMessageA(HWND__* p0, uint p1, uint p2, int p3);
+    public unsafe static extern int SendMessageA(HWND__* hWnd, uint Msg, uint wParam, int lParam);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "IsWindow", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
-    public unsafe static extern int IsWindow(HWND__* p0);
+    public unsafe static extern int IsWindow(HWND__* hWnd);
 
     internal unsafe static int SaveAsFile(sbyte* szSrcFileName, sbyte* szDestPath, sbyte* szDestName, int nType, int* pnCount)
     {
