@@ -28,7 +28,7 @@ public class AvCmdAction : CCmdAction
     /// <summary>
     /// 指定するウインドウに対して処理を行う.
     /// </summary>
-    /// <param name="hWnd">The h WND.</param>
+    /// <param name="hWnd">The parent window that receives the command messages.</param>
     public unsafe AvCmdAction(HWND__* hWnd)
     {
         m_hParentWnd = hWnd;
@@ -73,7 +73,7 @@ public class AvCmdAction : CCmdAction
     }
 
     /// <summary>Sets the window.</summary>
-    /// <param name="hWnd">The h WND.</param>
+    /// <param name="hWnd">The new parent window.</param>
     public unsafe void SetWnd(HWND__* hWnd)
     {
         // Replaces the target handle, so later commands go to the new parent without building a

@@ -118,12 +118,11 @@ internal static unsafe class XpsFunctions
 	/// </summary>
 	internal static int VisualToXps(sbyte* szFileName)
 	{
-		string ss;
-		ss = new string(szFileName);
+		string fileName = new string(szFileName);
 		Package package = null;
 		try
 		{
-			package = Package.Open(ss, FileMode.Create);
+			package = Package.Open(fileName, FileMode.Create);
 			VisualsToXpsDocument xpsdc = (VisualsToXpsDocument)XpsDocument.CreateXpsDocumentWriter(new XpsDocument(package)).CreateVisualsCollator();
 			foreach (Visual vt in XpsHost.vc)
 				xpsdc.Write(vt);
