@@ -227,7 +227,7 @@ internal partial class Module1
       parameters.PositionX = x;
       parameters.PositionY = y;
       parameters.ParentWindow = (IntPtr) hParentWnd;
-      parameters.WindowStyle = 1342177280;  // WS_CHILD | WS_VISIBLE
+      parameters.WindowStyle = 0x50000000;  // WS_CHILD | WS_VISIBLE
       AvPageHost.source = new HwndSource(parameters);
       AvPageHost.hostedPage = new AvPage(new AvCmdAction(hParentWnd));
       ResizeView(nWidth, nHeight);
